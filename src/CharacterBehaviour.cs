@@ -37,6 +37,7 @@ public class CharacterBehaviour : MonoBehaviour
 
     public float featherEffectHappy;
     public bool cancelFeatherEffect;
+    private bool spacePressed;
 
     [Header("GroundCheck")]
     public bool grounded;
@@ -59,6 +60,8 @@ public class CharacterBehaviour : MonoBehaviour
         gm = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
 
         distToGroundC = GetComponent<CapsuleCollider2D>().bounds.extents.y;
+        // The ground rays start inside the hero's own capsule, which must not count as ground.
+        Physics2D.queriesStartInColliders = false;
         ChangeArt = true;
 
         // Starts at 4 so the UpdateHealth(1) below brings it to 5 and shifts the meter one step to
@@ -133,6 +136,12 @@ public class CharacterBehaviour : MonoBehaviour
 		// One ray from the centre, half the collider height plus 0.1. GameManager reads this to
 		// decide when mood may change.
 		grounded = Physics2D.Raycast(transform.position, -Vector2.up, distToGroundC + 0.1f);
+
+        // Kept for the next physics step, which may come in a later frame.
+        if(Input.GetKeyDown(KeyCode.Space))
+        {
+            spacePressed = true;
+        }
 
         switch(playerEmotion)
         {
@@ -296,12 +305,12 @@ public class CharacterBehaviour : MonoBehaviour
             rb.velocity = new Vector2(movementSpeed, rb.velocity.y);
         }
         
-        if(!grounded && Input.GetKeyDown(KeyCode.Space) && !cancelFeatherEffect && playerEmotion == PlayerEmotion.Happy)
+        if(!grounded && spacePressed && !cancelFeatherEffect && playerEmotion == PlayerEmotion.Happy)
         {
             cancelFeatherEffect = true;
         }
 
-        else if(!grounded && Input.GetKeyDown(KeyCode.Space) && allowSecondJump && playerEmotion == PlayerEmotion.Sad)
+        else if(!grounded && spacePressed && allowSecondJump && playerEmotion == PlayerEmotion.Sad)
         {
             // Vertical speed is zeroed so the second jump's impulse does not depend on how fast
             // the hero was falling.
@@ -309,6 +318,7 @@ public class CharacterBehaviour : MonoBehaviour
             Jump();
             allowSecondJump = false;
         }
+        spacePressed = false;
 
         if(grounded)
         {

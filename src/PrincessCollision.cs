@@ -6,9 +6,11 @@ public class PrincessCollision : MonoBehaviour
     public GameObject canvas;
 
     bool canPressSpace;
+    bool heroInside;
 
     void OnTriggerEnter2D(Collider2D Col)
     {
+        heroInside = true;
         Col.GetComponent<CharacterBehaviour>().movementSpeed = 0;
         GetComponent<AudioSource>().Play();   
 
@@ -16,10 +18,15 @@ public class PrincessCollision : MonoBehaviour
         Invoke("LoadAnimations", 1.3f);                 
     }
 
-    void OnTriggerStay2D( Collider2D Col )
+    void OnTriggerExit2D( Collider2D Col )
+    {
+        heroInside = false;
+    }
+
+    void Update()
     {
         // Returning to scene 0 also needs the hero still inside this trigger.
-        if(Input.GetKeyDown(KeyCode.Space) && canPressSpace)
+        if(Input.GetKeyDown(KeyCode.Space) && canPressSpace && heroInside)
         {
             Application.LoadLevel(0);
         }

@@ -19,6 +19,13 @@ public class GameTests
 
     static void Play(string line) => Scenes.Step(line);
 
+    static void PlayWithoutPhysics(string line)
+    {
+        Engine.physicsSteps = 0;
+        Play(line);
+        Engine.physicsSteps = 1;
+    }
+
     static void PlayUntil(Func<bool> done)
     {
         for (int i = 0; i < 2000 && !done(); i++)
@@ -152,7 +159,8 @@ public class GameTests
         float vy = Body.velocity.y;
         Play("-");
         Assert.Equal(vy + 0.1f - Fall, Body.velocity.y, 3);
-        Play("Space");
+        PlayWithoutPhysics("Space");
+        Play("-");
         vy = Body.velocity.y;
         Play("-");
         Assert.Equal(vy - Fall, Body.velocity.y, 3);
@@ -168,12 +176,13 @@ public class GameTests
         Play("Space 10");
         Play("- 6");
         Assert.False(Hero.grounded);
-        Play("Space");
-        Assert.Equal(6 * 0.5f - Fall, Body.velocity.y, 3);
+        PlayWithoutPhysics("Space");
         Play("-");
+        Assert.Equal(6 * 0.5f - Fall, Body.velocity.y, 3);
         float vy = Body.velocity.y;
         Play("Space");
-        Assert.Equal(vy - Fall, Body.velocity.y, 3);
+        Play("-");
+        Assert.Equal(vy - 2 * Fall, Body.velocity.y, 3);
         PlayUntil(() => Hero.grounded);
         Play("-");
         Assert.True(Hero.allowSecondJump);
@@ -259,7 +268,7 @@ public class GameTests
         Assert.False(Music.isPlaying);
         Assert.True(Scenes.outro.activeSelf);
         Assert.False(Scenes.canvas.activeSelf);
-        Play("Space");
+        PlayWithoutPhysics("Space");
         Assert.Equal(0, Engine.scene);
     }
 

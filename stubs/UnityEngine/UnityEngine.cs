@@ -1,6 +1,7 @@
 // A stand-in for the game engine, not the engine: only what the scripts in src/, example/ and the tests call.
-// Engine.Frame plays one 0.02 s frame: Awake and Start of new behaviours, FixedUpdate, a plain physics step,
-// Update, the Invoke calls now due, then a LoadLevel asked for in the frame.
+// Engine.Frame plays one 0.02 s frame: Awake and Start of new behaviours, FixedUpdate and a plain physics step
+// (physicsSteps times: a frame may hold none, or several), Update, the Invoke calls now due, then a LoadLevel
+// asked for in the frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,7 @@ namespace UnityEngine
     {
         public static Action<int> sceneBuilder;
         public static int scene;
+        public static int physicsSteps = 1;
         internal static int? next;
         internal static List<(float time, MonoBehaviour behaviour, string method)> invokes = new List<(float, MonoBehaviour, string)>();
 
@@ -31,8 +33,11 @@ namespace UnityEngine
             fresh.ForEach(b => b.started = true);
             fresh.ForEach(b => b.Send("Awake"));
             fresh.ForEach(b => b.Send("Start"));
-            Behaviours().ForEach(b => b.Send("FixedUpdate"));
-            Physics2D.Step();
+            for (int step = 0; step < physicsSteps; step++)
+            {
+                Behaviours().ForEach(b => b.Send("FixedUpdate"));
+                Physics2D.Step();
+            }
             Behaviours().ForEach(b => b.Send("Update"));
             Time.time += Time.deltaTime;
             foreach (var call in invokes.Where(call => call.time <= Time.time).ToList())
@@ -237,9 +242,11 @@ namespace UnityEngine
     {
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
+        public static bool queriesStartInColliders = true;
+
         static List<Collider2D> Colliders() => GameObject.Active().Select(g => g.GetComponent<Collider2D>()).Where(c => c != null).ToList();
 
-        // Bodies fall, move and rest on top of the solid colliders they sink into; triggers get Enter, then Stay.
+        // Bodies fall, move and rest on top of the solid colliders they sink into; triggers get Enter, Stay, then Exit.
         internal static void Step()
         {
             var now = new HashSet<(Collider2D, Collider2D)>();
@@ -263,14 +270,19 @@ namespace UnityEngine
                     own.gameObject.Send(message, other);
                 }
             }
+            foreach (var (own, other) in touching.Except(now))
+            {
+                other.gameObject.Send("OnTriggerExit2D", own);
+                own.gameObject.Send("OnTriggerExit2D", other);
+            }
             touching = now;
         }
 
-        // Hits the first solid collider the segment crosses, leaving out any that the ray starts inside.
+        // Hits the first solid collider the segment crosses; one that the ray starts inside only while queriesStartInColliders.
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance)
         {
             var start = new Bounds { center = origin };
-            foreach (var c in Colliders().Where(c => !c.isTrigger && !c.bounds.Overlaps(start)))
+            foreach (var c in Colliders().Where(c => !c.isTrigger && (queriesStartInColliders || !c.bounds.Overlaps(start))))
             {
                 float near = 0, far = distance;
                 if (Slab(origin.x, direction.x, c.bounds.center.x, c.bounds.extents.x, ref near, ref far)
