@@ -70,7 +70,7 @@ public class CharacterBehaviour : MonoBehaviour
 
         UpdateHealth(1);
 
-        m = GameObject.FindGameObjectWithTag("Music").GetComponent<Music>();
+        music = GameObject.FindGameObjectWithTag("Music").GetComponent<Music>();
     }
 
     public void UpdateHealth(int healthChange)
@@ -160,7 +160,7 @@ public class CharacterBehaviour : MonoBehaviour
                             gm.AngryArt[i].gameObject.SetActive(false);
                             gm.SadArt[i].gameObject.SetActive(false);
                     }   
-                    m.ChangeSound(2);
+                    music.ChangeSound(2);
                     ChangeArt = false; 
                 }
 
@@ -181,7 +181,7 @@ public class CharacterBehaviour : MonoBehaviour
                             gm.AngryArt[i].gameObject.SetActive(true);
                             gm.SadArt[i].gameObject.SetActive(false);
                     }     
-                    m.ChangeSound(1);  
+                    music.ChangeSound(1);  
                     ChangeArt = false;
                 }
                 anim.SetBool("happy", false);
@@ -201,7 +201,7 @@ public class CharacterBehaviour : MonoBehaviour
                             gm.AngryArt[i].gameObject.SetActive(false);
                             gm.SadArt[i].gameObject.SetActive(true);
                     }   
-                    m.ChangeSound(0);
+                    music.ChangeSound(0);
                     ChangeArt = false;
                 }
 
@@ -351,5 +351,5 @@ public class CharacterBehaviour : MonoBehaviour
 
     private GameManager gm;
 
-    private Music m;
+    private Music music;
 }
