@@ -44,7 +44,7 @@ public class CharacterBehaviour : MonoBehaviour
 
     public bool ChangeArt;
 
-    private float distToGroundC;
+    private float distToGround;
 
     public float health;
     public GameObject healthBar;
@@ -59,7 +59,7 @@ public class CharacterBehaviour : MonoBehaviour
         anim = GetComponent<Animator>();
         gm = GameObject.FindGameObjectWithTag("GameManager").GetComponent<GameManager>();
 
-        distToGroundC = GetComponent<CapsuleCollider2D>().bounds.extents.y;
+        distToGround = GetComponent<CapsuleCollider2D>().bounds.extents.y;
         // The ground rays start inside the hero's own capsule, which must not count as ground.
         Physics2D.queriesStartInColliders = false;
         ChangeArt = true;
@@ -135,7 +135,7 @@ public class CharacterBehaviour : MonoBehaviour
 				
 		// One ray from the centre, half the collider height plus 0.1. GameManager reads this to
 		// decide when mood may change.
-		grounded = Physics2D.Raycast(transform.position, -Vector2.up, distToGroundC + 0.1f);
+		grounded = Physics2D.Raycast(transform.position, -Vector2.up, distToGround + 0.1f);
 
         // Kept for the next physics step, which may come in a later frame.
         if(Input.GetKeyDown(KeyCode.Space))
@@ -272,11 +272,11 @@ public class CharacterBehaviour : MonoBehaviour
 
     bool CheckIfGrounded()
     {
-        bool grounded1 = Physics2D.Raycast(new Vector2(transform.position.x - 0.4f, transform.position.y), -Vector2.up, distToGroundC + 0.1f);
+        bool grounded1 = Physics2D.Raycast(new Vector2(transform.position.x - 0.4f, transform.position.y), -Vector2.up, distToGround + 0.1f);
 
-        bool grounded2 = Physics2D.Raycast(transform.position, -Vector2.up, distToGroundC + 0.1f);
+        bool grounded2 = Physics2D.Raycast(transform.position, -Vector2.up, distToGround + 0.1f);
 
-        bool grounded3 = Physics2D.Raycast(new Vector2(transform.position.x + 0.4f, transform.position.y), -Vector2.up, distToGroundC + 0.1f);
+        bool grounded3 = Physics2D.Raycast(new Vector2(transform.position.x + 0.4f, transform.position.y), -Vector2.up, distToGround + 0.1f);
 
         if(grounded1 || grounded2 || grounded3)
         {
